@@ -1,0 +1,61 @@
+using Lanravia.Enum;
+using Lanravia.Models;
+using Lanravia.UIContextBase;
+using Come.CollectiveOAuth.Cache;
+using Come.CollectiveOAuth.Config;
+using Come.CollectiveOAuth.Request;
+
+namespace Lanravia.CollectiveOAuthFactory
+{
+    /// <summary>
+    /// 今日头条
+    /// </summary>
+    public class TOUTIAO : CollectiveOAuthFactory
+    {
+
+        /// <summary>
+        /// The key is the base key followed by the class name, so renaming this class changes the
+        /// key any saved settings are looked up by.
+        /// </summary>
+        public override string Key => base.Key + this.GetType().Name;
+
+        public override string Name => "今日头条";
+
+        /// <summary>
+        /// The documentation link is an empty string for this provider.
+        /// </summary>
+        public override string Url => "";
+
+        public override void UpdateFormValidator(FormValidator formValidator)
+        {
+            base.UpdateFormValidator(formValidator);
+            // Scope may be empty here: the minimum length is 0 and the default is an empty string.
+            formValidator
+                  .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.Scope), m => m.Scope)
+                  .SetDefaultValue("")
+                  .SetOnShow("请输入Scope,可空", "请输入Scope", "")
+                  .SetInputValidator(new InputValidator(FormValidType.Str, "0", "100", "Scope请输入100字符以内")));
+
+            base.UpdateFormValidatorCommon(formValidator);
+        }
+
+        /// <summary>
+        /// Builds the Toutiao request from the saved settings, with callbackUrl as the return
+        /// address and a new state cache for each call.
+        /// </summary>
+        public override IAuthRequest GetRequest(ThirtPartyOAuthConfig oAuthConfig, string callbackUrl)
+        {
+            return new ToutiaoAuthRequest(new ClientConfig()
+            {
+                clientId = oAuthConfig.ClientId,
+                clientSecret = oAuthConfig.ClientSecret,
+                alipayPublicKey = oAuthConfig.AlipayPublicKey,
+                scope = oAuthConfig.Scope,
+                stackOverflowKey = oAuthConfig.StackOverflowKey,
+                unionId = oAuthConfig.UnionId,
+                agentId = oAuthConfig.AgentId,
+                redirectUri = callbackUrl
+            }, new DefaultAuthStateCache());
+        }
+    }
+}
