@@ -100,7 +100,7 @@ namespace Lanravia.BLL
             grid.AddGridColumnButton(new GridColumnButton(GridColumnButtonType.IsLink, "测试授权", "Test_ID", Creat<ThirtPartyOAuthConfig>(m =>
             {
                 return m.ThirdPartyType;
-            }), "view", ThirtPartyOAuthFactory.GetAuthorizationUrl("{value}"), "", false, "center", 80));
+            }), "view", ThirtPartyOAuthFactory.GetAuthorizationUrl("{value}", typeof(PermissionsAdminOAuthBinder).Name), "", false, "center", 80));
             //搜索栏目
             grid.AddGridSearch(new GridSearch(DoNetControl.IsSelect, true, "ThirdPartyType", "第三方平台", "", 0,
                 ThirtPartyOAuthFactory.GetSupportAuths()));

@@ -7,9 +7,6 @@ using System.Web;
 using System.Web.Mvc;
 using Lanravia.Models;
 using Lanravia.Enum;
-using static Lanravia.WebsiteManage.Manager;
-using SevenTiny.Cloud.Minimal.UI.Context;
-using SevenTiny.Bantina.ComponentModel;
 
 namespace Lanravia.CollectiveOAuthFactory
 {

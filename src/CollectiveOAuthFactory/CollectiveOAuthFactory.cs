@@ -5,12 +5,9 @@ using Come.CollectiveOAuth.Request;
 using Come.CollectiveOAuth.Utils;
 using Lanravia.Enum;
 using Lanravia.Models;
-using SevenTiny.Bantina.ComponentModel;
-using SevenTiny.Cloud.Minimal.UI.Context;
 using System;
 using System.Web;
 using System.Web.Mvc;
-using static Lanravia.WebsiteManage.Manager;
 
 namespace Lanravia.CollectiveOAuthFactory
 {

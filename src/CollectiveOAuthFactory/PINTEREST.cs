@@ -1,10 +1,9 @@
 using Lanravia.Enum;
 using Lanravia.Models;
-using Lanravia.UIContextBase;
+using static Lanravia.UIContextBase;
 using Come.CollectiveOAuth.Cache;
 using Come.CollectiveOAuth.Config;
 using Come.CollectiveOAuth.Request;
-using Come.CollectiveOAuth.Response;
 
 namespace Lanravia.CollectiveOAuthFactory
 {

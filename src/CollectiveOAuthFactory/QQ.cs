@@ -1,6 +1,6 @@
 using Lanravia.Enum;
 using Lanravia.Models;
-using Lanravia.UIContextBase;
+using static Lanravia.UIContextBase;
 using Come.CollectiveOAuth.Cache;
 using Come.CollectiveOAuth.Config;
 using Come.CollectiveOAuth.Request;

@@ -7,7 +7,6 @@ using Lanravia.BLL;
 using System.Web;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using privenia.Class;
 using Lanravia.PermissionsLogType;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

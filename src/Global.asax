@@ -1,0 +1,1 @@
+<%@ Application Inherits="Lanravia.MvcApplication" Language="C#" %>
