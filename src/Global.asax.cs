@@ -28,13 +28,26 @@ namespace Lanravia
 
         protected void Application_PostAuthenticateRequest(object sender, EventArgs e)
         {
-            var identity = Context.User?.Identity as FormsIdentity;
-            if (identity != null && identity.IsAuthenticated && long.TryParse(identity.Name, out long adminId))
+            var cookie = Request.Cookies[FormsAuthentication.FormsCookieName];
+            if (cookie == null || string.IsNullOrEmpty(cookie.Value))
+            {
+                return;
+            }
+            FormsAuthenticationTicket ticket = null;
+            try
+            {
+                ticket = FormsAuthentication.Decrypt(cookie.Value);
+            }
+            catch (Exception)
+            {
+                // 无效的登录Cookie当作未登录
+            }
+            if (ticket != null && !ticket.Expired && long.TryParse(ticket.Name, out long adminId))
             {
                 var admin = PermissionsAdminManager.GetModelbyId(adminId);
                 if (admin != null)
                 {
-                    AdminHelper.SetPrincipal(admin, identity.AuthenticationType);
+                    AdminHelper.SetPrincipal(admin, "Forms");
                 }
             }
         }

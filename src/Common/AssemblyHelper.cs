@@ -18,16 +18,23 @@ namespace Lanravia
             var list = new List<Type>();
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(x => !x.IsDynamic))
             {
-                Type[] types;
                 try
                 {
-                    types = assembly.GetTypes();
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = e.Types.Where(x => x != null).ToArray();
+                    }
+                    list.AddRange(types.Where(x => x != baseType && baseType.IsAssignableFrom(x)).ToList());
                 }
-                catch (ReflectionTypeLoadException e)
+                catch (Exception)
                 {
-                    types = e.Types.Where(x => x != null).ToArray();
+                    // 缺少依赖、无法读取类型的程序集跳过
                 }
-                list.AddRange(types.Where(x => x != baseType && baseType.IsAssignableFrom(x)));
             }
             return list;
         }

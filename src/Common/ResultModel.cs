@@ -1,11 +1,9 @@
-using System;
 
 namespace Lanravia
 {
     /// <summary>
     /// 统一的操作结果，接口以JSON返回
     /// </summary>
-    [Serializable]
     public class ResultModel
     {
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
@@ -18,9 +19,17 @@ namespace Security.Tests
     {
         static TestSite()
         {
+            // The site's configuration is the web configuration, which has no Web.config outside a
+            // web server: the tests' connection string is added to it.
+            var connectionString = ConfigurationManager.ConnectionStrings["MySystemData"];
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appId", "tests");
+            Request("/");
+            var settings = ConfigurationManager.ConnectionStrings;
+            if (settings["MySystemData"] == null)
+            {
+                typeof(ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
+                settings.Add(new ConnectionStringSettings("MySystemData", connectionString.ConnectionString));
+            }
         }
 
         /// <summary>Starts a request; adminId > 0 makes that admin the signed-in one.</summary>
