@@ -300,9 +300,11 @@
                 var max = parseFloat($item.attr('data-max'));
                 var bad = (!isNaN(min) && value.length < min) || (!isNaN(max) && value.length > max);
                 if (bad) {
-                    tip($item, value.length === 0 && $item.attr('data-error') ? $item.attr('data-error') : $item.attr('data-msg'), true);
+                    // 为空时提示 data-error, 提示框与该项显示同一句
+                    var text = value.length === 0 && $item.attr('data-error') ? $item.attr('data-error') : $item.attr('data-msg');
+                    tip($item, text, true);
                     if (ok) {
-                        window.Alert($item.attr('data-msg'), 2, '', false, 'error', false);
+                        window.Alert(text, 2, '', false, 'error', false);
                     }
                     ok = false;
                 } else {
