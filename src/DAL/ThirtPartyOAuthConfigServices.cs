@@ -51,7 +51,7 @@ public class ThirtPartyOAuthConfigServices : MySystemDataServiceBase<ThirtPartyO
             // These provider-specific columns are still required, so providers that do not use
             // them must store a default value instead of null.
             MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.UnionId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.StackOverflowKey).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
+            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.StackOverflowKey).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(500), ColumnType_LimitText);
             MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.AgentId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
             MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.Scope).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
             MySystemDataServiceInit.HasDefaultValue(MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.AddTime), MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_DateTime);
