@@ -26,6 +26,10 @@ namespace Lanravia
             RouteTable.Routes.MapRoute("Manager", "{webId}/{controller}/{action}", null, new { webId = @"\d+" });
         }
 
+        /// <summary>
+        /// 登录Cookie(票据名为管理员ID)转为当前请求的管理员身份;
+        /// Web.config 的 authentication 为 None,票据在这里解密(Mono 的 FormsAuthenticationModule 处理有效票据时进程崩溃)
+        /// </summary>
         protected void Application_PostAuthenticateRequest(object sender, EventArgs e)
         {
             var cookie = Request.Cookies[FormsAuthentication.FormsCookieName];

@@ -6,7 +6,6 @@ namespace Lanravia
     /// <summary>
     /// 已登录的用户,UserModel为登录的用户信息
     /// </summary>
-    [System.Serializable]
     public class AuthorizeIdentity<T> : IPrincipal where T : class
     {
         public AuthorizeIdentity(T userModel, IIdentity identity)
