@@ -5,11 +5,12 @@ using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.Security;
 using Lanravia.BLL;
+using Lanravia.MySystemData;
 
 namespace Lanravia
 {
     /// <summary>
-    /// 站点启动:路由、接口,以及按登录Cookie生成每个请求的管理员身份
+    /// 站点启动:路由、接口、数据表,以及按登录Cookie生成每个请求的管理员身份
     /// </summary>
     public class MvcApplication : HttpApplication
     {
@@ -24,6 +25,7 @@ namespace Lanravia
             ViewEngines.Engines.Add(new RazorViewEngine());
             RouteTable.Routes.MapMvcAttributeRoutes();
             RouteTable.Routes.MapRoute("Manager", "{webId}/{controller}/{action}", null, new { webId = @"\d+" });
+            MySystemDataSchema.EnsureDatabase();
         }
 
         /// <summary>

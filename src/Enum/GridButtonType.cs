@@ -14,14 +14,6 @@ namespace Lanravia.Enum
         /// </summary>
         add = IsOpen,
         /// <summary>
-        /// 打开页面(别名)
-        /// </summary>
-        IsLink = IsOpen,
-        /// <summary>
-        /// 打开页面(别名)
-        /// </summary>
-        url = IsOpen,
-        /// <summary>
         /// 把选中行的编号(id)提交到接口后刷新
         /// </summary>
         IsAjax = 1,
@@ -32,11 +24,7 @@ namespace Lanravia.Enum
         /// <summary>
         /// 提交到接口(别名)
         /// </summary>
-        ExecuteMultiple = IsAjax,
-        /// <summary>
-        /// 提交到接口(别名)
-        /// </summary>
-        Submit = IsAjax
+        ExecuteMultiple = IsAjax
     }
 
     /// <summary>
@@ -51,10 +39,6 @@ namespace Lanravia.Enum
         /// <summary>
         /// 打开页面(别名)
         /// </summary>
-        add = IsOpen,
-        /// <summary>
-        /// 打开页面(别名)
-        /// </summary>
         IsLink = IsOpen,
         /// <summary>
         /// 打开页面(别名)
@@ -64,14 +48,6 @@ namespace Lanravia.Enum
         /// 把地址中的参数提交到接口后刷新
         /// </summary>
         IsAjax = 1,
-        /// <summary>
-        /// 提交到接口(别名)
-        /// </summary>
-        delete = IsAjax,
-        /// <summary>
-        /// 提交到接口(别名)
-        /// </summary>
-        ExecuteMultiple = IsAjax,
         /// <summary>
         /// 提交到接口(别名)
         /// </summary>

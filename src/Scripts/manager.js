@@ -34,40 +34,6 @@
         });
     }
 
-    /** 单元格HTML只保留 a/i/span/b/strong/em/br 及安全属性, 其它标签按文字显示 */
-    var allowedTags = { A: ['href', 'target', 'title'], I: ['class', 'title'], SPAN: ['class', 'title'], B: [], STRONG: [], EM: [], BR: [] };
-    function safeHtml(html) {
-        // 在不显示的文档中解析, 图片、脚本不会加载执行
-        var doc = document.implementation.createHTMLDocument('');
-        var box = doc.createElement('div');
-        box.innerHTML = String(html === null || html === undefined ? '' : html);
-        (function clean(node) {
-            var children = Array.prototype.slice.call(node.childNodes);
-            for (var i = 0; i < children.length; i++) {
-                var child = children[i];
-                if (child.nodeType === 3) {
-                    continue;
-                }
-                if (child.nodeType !== 1 || !allowedTags.hasOwnProperty(child.tagName)) {
-                    node.replaceChild(doc.createTextNode(child.nodeType === 1 ? child.outerHTML : ''), child);
-                    continue;
-                }
-                var allowed = allowedTags[child.tagName];
-                Array.prototype.slice.call(child.attributes).forEach(function (attr) {
-                    var name = attr.name.toLowerCase();
-                    if (allowed.indexOf(name) < 0 || (name === 'href' && /^\s*(javascript|data|vbscript):/i.test(attr.value))) {
-                        child.removeAttribute(attr.name);
-                    }
-                });
-                if (child.tagName === 'A' && child.getAttribute('target') === '_blank') {
-                    child.setAttribute('rel', 'noopener');
-                }
-                clean(child);
-            }
-        })(box);
-        return box.innerHTML;
-    }
-
     /**
      * 提示框
      * @param message 提示信息
@@ -169,7 +135,7 @@
                 }
                 columns.forEach(function (column) {
                     var cell = row.cells ? row.cells[column.field] : '';
-                    $('<td></td>').css('text-align', column.align || '').html(safeHtml(cell)).appendTo($tr);
+                    $('<td></td>').css('text-align', column.align || '').html(cell).appendTo($tr);
                 });
                 buttons.forEach(function (button) {
                     var $td = $('<td></td>').css('text-align', button.align || '').appendTo($tr);
