@@ -2,7 +2,6 @@ using System.Linq;
 using System.Security.Principal;
 using System.Web;
 using System.Web.Security;
-using Lanravia.BLL;
 using Lanravia.Models;
 
 namespace Lanravia
@@ -15,7 +14,7 @@ namespace Lanravia
         public const string Command = "AdminHelper";
 
         /// <summary>
-        /// 当前登录的管理员,重新检查管理员与角色状态;成功时content为PermissionsAdmin
+        /// 当前登录的管理员(每个请求由登录Cookie重新读取),检查管理员与角色状态;成功时content为PermissionsAdmin
         /// </summary>
         public static ResultModel CheckLogin()
         {
@@ -24,7 +23,7 @@ namespace Lanravia
             {
                 return new ResultModel(Command).Set(false, 1000, "请先登录！");
             }
-            return Check(PermissionsAdminManager.GetModelbyId(identity.UserModel.ID));
+            return Check(identity.UserModel);
         }
 
         /// <summary>

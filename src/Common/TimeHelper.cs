@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Lanravia
 {
@@ -17,7 +18,7 @@ namespace Lanravia
         /// </summary>
         public static string FormatTime(this DateTime time)
         {
-            return time.ToString("yyyy-MM-dd HH:mm:ss");
+            return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Lanravia.MySystemData
         /// <summary>
         /// 时间字段的默认值
         /// </summary>
-        public static DateTime StartTime { get; } = new DateTime(1753, 1, 1);
+        public static DateTime StartTime => TimeHelper.SqlDateTimeMin;
 
         /// <summary>
         /// 限长文本字段的默认值
@@ -66,7 +66,7 @@ namespace Lanravia.MySystemData
         }
 
         /// <summary>
-        /// 依次排序,第一个为主排序;没有排序条件时按ID升序
+        /// 依次排序,第一个为主排序;没有排序条件时保持读出的ID升序
         /// </summary>
         private static IEnumerable<T> Sort(IEnumerable<T> rows, IEnumerable<KeyValuePair<Expression<Func<T, object>>, bool>> orders)
         {
@@ -77,8 +77,7 @@ namespace Lanravia.MySystemData
                 sorted = sorted == null ? (order.Value ? rows.OrderByDescending(key) : rows.OrderBy(key))
                     : (order.Value ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
             }
-            var id = MySystemDataSchema.Table(typeof(T)).Key;
-            return sorted ?? rows.OrderBy(m => id.Property.GetValue(m));
+            return (IEnumerable<T>)sorted ?? rows;
         }
 
         private static IList<T> Page(IEnumerable<T> rows, int pageSize, int pageIndex)

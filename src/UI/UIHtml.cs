@@ -24,7 +24,7 @@ namespace Lanravia
             }
             if (value is DateTime time)
             {
-                return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                return time.FormatTime();
             }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }

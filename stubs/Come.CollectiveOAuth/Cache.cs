@@ -11,8 +11,6 @@ namespace Come.CollectiveOAuth.Cache
     {
         /// <summary>存入，过期时间为默认值</summary>
         void cache(string key, string value);
-        /// <summary>存入，timeout 为毫秒</summary>
-        void cache(string key, string value, long timeout);
         /// <summary>取出并删除（state 只能用一次）；不存在或已过期时返回 null</summary>
         string take(string key);
     }
@@ -28,9 +26,7 @@ namespace Come.CollectiveOAuth.Cache
         private static readonly ConcurrentDictionary<string, Tuple<string, DateTime>> Store =
             new ConcurrentDictionary<string, Tuple<string, DateTime>>();
 
-        public void cache(string key, string value) => cache(key, value, DefaultTimeout);
-
-        public void cache(string key, string value, long timeout)
+        public void cache(string key, string value)
         {
             if (string.IsNullOrEmpty(key)) return;
             var now = DateTime.UtcNow;
@@ -39,7 +35,7 @@ namespace Come.CollectiveOAuth.Cache
             {
                 if (item.Value.Item2 <= now) Store.TryRemove(item.Key, out _);
             }
-            Store[key] = Tuple.Create(value, now.AddMilliseconds(timeout));
+            Store[key] = Tuple.Create(value, now.AddMilliseconds(DefaultTimeout));
         }
 
         public string take(string key)
