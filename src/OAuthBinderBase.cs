@@ -49,9 +49,10 @@ namespace Lanravia
             {
                 return new ContentResult() { Content = "未找到该绑定方法的配置" };
             }
-            // A platform is accepted if it appears in either list; a platform in neither list gets
-            // a plain message and no login or binding is tried.
-            if (!thirtPartyOAuthBinderConfig.OAuthBindTypes.Split(',').Contains(thirdpartyType)
+            // A platform is accepted if it appears in either list, or if the bind list is empty
+            // (留空表示全部); any other platform gets a plain message and no login or binding is tried.
+            var bindAll = string.IsNullOrEmpty(thirtPartyOAuthBinderConfig.OAuthBindTypes);
+            if (!bindAll && !thirtPartyOAuthBinderConfig.OAuthBindTypes.Split(',').Contains(thirdpartyType)
             && !thirtPartyOAuthBinderConfig.OAuthLoginTypes.Split(',').Contains(thirdpartyType))
             {
                 return new ContentResult() { Content = "已停用该第三方平台" };
@@ -68,7 +69,7 @@ namespace Lanravia
                     return new RedirectResult(thirtPartyOAuthBinderConfig.LoginRedirectUrl);
                 }
             }
-            if (thirtPartyOAuthBinderConfig.OAuthBindTypes.Split(',').Contains(thirdpartyType))
+            if (bindAll || thirtPartyOAuthBinderConfig.OAuthBindTypes.Split(',').Contains(thirdpartyType))
             {
                 loginResultModel = this.Binding(thirdpartyType, authUser);
                 if (loginResultModel.success)

@@ -51,9 +51,9 @@ namespace Lanravia
                 list = new List<OAuthBinderBase>();
                 try
                 {
-                    // Any exception while scanning or creating instances is swallowed, leaving
-                    // whatever was added up to that point, possibly an empty list, and that
-                    // partial list is still cached.
+                    // Any exception while scanning or creating instances is swallowed, and
+                    // whatever was added up to that point, possibly an empty list, is returned
+                    // without being cached, so the next call scans again.
                     var types = AssemblyHelper.GetItemClassTypes(typeof(OAuthBinderBase));
                     if (types != null)
                     {
@@ -68,7 +68,7 @@ namespace Lanravia
                         }
                     }
                 }
-                catch { }
+                catch { return list; }
                 if (list != null)
                 {
                     CacheHelper.Set(cachekey, list);
@@ -111,7 +111,7 @@ namespace Lanravia
                         }
                     }
                 }
-                catch { }
+                catch { return list; }
                 if (list != null)
                 {
                     CacheHelper.Set(ThirtPartyOAuthConfigManager.Command + "_AllList", list);

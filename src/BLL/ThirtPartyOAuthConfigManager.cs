@@ -122,8 +122,8 @@ namespace Lanravia.BLL
                 .SetGroup(groupName)
                 .AddFormValidatorItem(op =>
                 {
-                    // The Strlen range "0" to int.MaxValue accepts an empty selection; an unknown
-                    // type is caught later, because no other fields are then added.
+                    // The Strlen range "0" to int.MaxValue accepts an empty selection; Insert and
+                    // Update then refuse an empty or unknown type.
                     op.Creat<ThirtPartyOAuthConfig>("平台", m => m.ThirdPartyType, DoNetControl.IsSelect)
                         .SetDefaultValue(thirdPartyType ?? "")
                         .SetParam(ThirtPartyOAuthFactory.GetSupportAuths())
@@ -134,7 +134,7 @@ namespace Lanravia.BLL
 
             // Name, Logo, platform-specific fields and the callback address are added only for a
             // supported type. For an unsupported type the form has the platform selector alone.
-            if (ThirtPartyOAuthFactory.GetSupportAuths().ContainsKey(thirdPartyType))
+            if (ThirtPartyOAuthFactory.GetSupportAuths().ContainsKey(thirdPartyType ?? ""))
             {
                 form_inputvalidator.AddFormValidatorItem(op =>
                     {
@@ -208,7 +208,11 @@ namespace Lanravia.BLL
                     result.Set(Command);
                     // Only one configuration per ThirdPartyType is allowed; a second insert
                     // returns 1001. The check and the insert are separate calls.
-                    if (GetModelbyType(model.ThirdPartyType) != null)
+                    if (!ThirtPartyOAuthFactory.GetSupportAuths().ContainsKey(model.ThirdPartyType ?? ""))
+                    {
+                        result.Set(false, 10001, "请选择平台", "ThirdPartyType");
+                    }
+                    else if (GetModelbyType(model.ThirdPartyType) != null)
                     {
                         result.Set(false, 1001, "该平台配置信息已经添加，请勿重复添加！");
 
@@ -260,6 +264,8 @@ namespace Lanravia.BLL
                     ThirtPartyOAuthConfig updatemodel = GetModelbyId(model.ID);
                     if (updatemodel == null)
                         result.Set(false, 2001, "未找到该平台配置信息！");
+                    else if (!ThirtPartyOAuthFactory.GetSupportAuths().ContainsKey(model.ThirdPartyType ?? ""))
+                        result.Set(false, 10001, "请选择平台", "ThirdPartyType");
                     else
                     {
                         // Only fields listed in the platform's form items are copied onto the

@@ -73,11 +73,12 @@ namespace Lanravia.CollectiveOAuthFactory
 
         /// <summary>
         /// Copies only the code, state and token fields of the callback into a new object before
-        /// calling login. The redirect address is passed as an empty string here.
+        /// calling login. The redirect address is this callback's own address, the one that the
+        /// authorize step gave the provider, as the token request must repeat it.
         /// </summary>
         public virtual Come.CollectiveOAuth.Models.AuthResponse Callback(ThirtPartyOAuthConfig oAuthConfig, AuthCallback authCallback)
         {
-            return GetRequest(oAuthConfig, "").login(new AuthCallback
+            return GetRequest(oAuthConfig, Common.GetRootUrl() + HttpContext.Current.Request.Unvalidated.Path).login(new AuthCallback
             {
                 code = authCallback.code,
                 authorization_code = authCallback.authorization_code,

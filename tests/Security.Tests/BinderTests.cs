@@ -47,6 +47,14 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Bind_AnEmptyBindListLetsEveryPlatformBind()
+        {
+            Given.BinderConfig("", Given.Github);
+            Assert.Equal("/bind-ok", ((RedirectResult)Bind(Given.QQ, "new", 1)).Url);
+            Assert.Equal(1, Given.Count("permissionsadminoauth", $"\"OpenID\" = 'new' AND \"ThirdPartyType\" = '{Given.QQ}'"));
+        }
+
+        [Fact]
         public void Bind_FailureShowsTheMessageOfTheLastAttempt()
         {
             Given.BinderConfig(Given.QQ, Given.Github + "," + Given.QQ);

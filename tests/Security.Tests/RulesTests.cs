@@ -35,6 +35,22 @@ namespace Security.Tests
             Assert.Equal(1, Given.Count("thirtpartyoauthconfig") * Given.Count("thirtpartyoauthbinderconfig"));
         }
 
+        [Fact]
+        public void Config_WithAnEmptyOrUnknownPlatformIsRefused()
+        {
+            foreach (var type in new[] { null, "" })
+            {
+                var config = Github();
+                config.ThirdPartyType = type;
+                Assert.Equal("请选择平台", ThirtPartyOAuthConfigManager.Insert(config).showMessage);
+            }
+            var edit = Github();
+            edit.ID = ((ThirtPartyOAuthConfig)ThirtPartyOAuthConfigManager.Insert(Github()).content).ID;
+            edit.ThirdPartyType = "CollectiveOAuth_NOPE";
+            Assert.Equal("请选择平台", ThirtPartyOAuthConfigManager.Update(edit).showMessage);
+            Assert.Equal(Given.Github, TestSite.Sql("SELECT string_agg(\"ThirdPartyType\", ',') FROM thirtpartyoauthconfig"));
+        }
+
         [Theory]
         [InlineData(Given.Github, "Name", 21, "平台名称请输入20字符以内")]
         [InlineData(Given.Github, "ClientId", 0, "ClientId/ApiKey/AppID请输入100字符以内")]

@@ -1,7 +1,8 @@
 // 替身(stand-in)：外部库 Come.CollectiveOAuth 没有包源提供，这里只按调用方写出用到的成员。
 // 第三方平台是登录服务，这里并不重建它们，替身很朴素：
-//  - authorize(state)：把 state 存入缓存，返回该平台真实的授权页地址；
-//  - login(callback)：state 必须是本平台 authorize 发出且未用过、未过期的，并且要带回 code；
+//  - authorize(state)：把 state 连同回调地址存入缓存，返回该平台真实的授权页地址；
+//  - login(callback)：state 必须是本平台 authorize 发出且未用过、未过期的，回调地址要与 authorize 时相同
+//    （平台用 code 换 token 时也这样核对），并且要带回 code；
 //    平台带回的 code 即代表平台上的账号，openId = code 的 SHA-256（小写十六进制，同一 code 得同一 openId），
 //    unionId 为空；不访问网络（不用 code 换 access token，也不取用户资料）。
 using System;
@@ -43,7 +44,7 @@ namespace Come.CollectiveOAuth.Request
             this.clientIdName = clientIdName;
         }
 
-        /// <summary>平台名（即类型名），state 缓存里记下它，回调时核对</summary>
+        /// <summary>平台名（即类型名），state 缓存里记下它和回调地址，回调时核对</summary>
         protected virtual string source => GetType().Name;
 
         /// <summary>个别平台额外需要的查询参数（以 &amp; 开头），默认无</summary>
@@ -51,7 +52,7 @@ namespace Come.CollectiveOAuth.Request
 
         public virtual string authorize(string state)
         {
-            authStateCache.cache(state, source);
+            authStateCache.cache(state, source + " " + config.redirectUri);
             var url = new StringBuilder(authorizeUrl)
                 .Append(authorizeUrl.Contains("?") ? "&" : "?")
                 .Append("response_type=code")
@@ -67,7 +68,7 @@ namespace Come.CollectiveOAuth.Request
 
         public virtual AuthResponse login(AuthCallback callback)
         {
-            if (callback == null || authStateCache.take(callback.state) != source)
+            if (callback == null || authStateCache.take(callback.state) != source + " " + config.redirectUri)
             {
                 return AuthResponse.Failure("Illegal state");
             }
