@@ -33,7 +33,7 @@ namespace Lanravia.BLL
             {
                 if (AdminHelper.CheckMenus(Apps.UserModel, "PermissionsAdminOAuthDelete").success)
                 {
-                    grid.AddGridButton(new GridButton("ThirdPartyOAuth_ApiManager", GridButtonType.ExecuteMultiple, "Delete", "删除", "PermissionsAdminOAuthDelete", "delete"));
+                    grid.AddGridButton(new GridButton("ThirdPartyOAuth_ApiManager", GridButtonType.IsAjax, "Delete", "删除", "PermissionsAdminOAuthDelete", "delete"));
                 } 
             }
 
@@ -57,7 +57,7 @@ namespace Lanravia.BLL
                 .AddGridColumn(new GridColumn("操作IP", "AddIp", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.AddIp), false, "center", 100));
             // The unbind button gets a null id for unbound rows, so those rows have nothing to
             // unbind.
-            grid.AddGridColumnButton(new GridColumnButton("ThirdPartyOAuth_ApiManager", GridColumnButtonType.Submit, "解除绑定", "Unbind_ID", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => (string.IsNullOrWhiteSpace(m.OpenID) && string.IsNullOrWhiteSpace(m.UnionID))?null: m.ID.ToString()), "delete", "PermissionsAdminOAuthUnBind?id={id}"));
+            grid.AddGridColumnButton(new GridColumnButton("ThirdPartyOAuth_ApiManager", GridColumnButtonType.IsAjax, "解除绑定", "Unbind_ID", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => (string.IsNullOrWhiteSpace(m.OpenID) && string.IsNullOrWhiteSpace(m.UnionID))?null: m.ID.ToString()), "delete", "PermissionsAdminOAuthUnBind?id={id}"));
             return grid;
         }
         public static UIContextBase.FormValidator GetFormValidator(string groupName)
@@ -69,23 +69,23 @@ namespace Lanravia.BLL
                     op.Creat<Models.PermissionsAdminOAuth>("平台", m => m.ThirdPartyType, DoNetControl.DropDownList)
                     .SetDefaultValue("").SetParam(ThirtPartyOAuthFactory.GetSupportAuths())
                     .SetOnShow("请选择平台", "请选择平台", "请选择平台")
-                    .SetInputValidator(new InputValidator(FormValidType.Normal, "0", int.MaxValue.ToString(), "请选择平台"));
+                    .SetInputValidator(new InputValidator(FormValidType.Strlen, "0", int.MaxValue.ToString(), "请选择平台"));
                 }
             ).AddFormValidatorItem(
                 op =>
                 {
-                    op.Creat<Models.PermissionsAdminOAuth>("OpenID", m => m.OpenID, DoNetControl.SingleLineTextBox)
+                    op.Creat<Models.PermissionsAdminOAuth>("OpenID", m => m.OpenID, DoNetControl.文本框)
                     .SetDefaultValue("")
                     .SetOnShow("请输入OpenID", "请输入OpenID", "请输入OpenID")
-                    .SetInputValidator(new InputValidator(FormValidType.Normal, "1", "100", "OpenID请输入100字符以内"));
+                    .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "OpenID请输入100字符以内"));
                 }
             ).AddFormValidatorItem(
                 op =>
                 {
-                    op.Creat<Models.PermissionsAdminOAuth>("UnionID", m => m.UnionID, DoNetControl.SingleLineTextBox)
+                    op.Creat<Models.PermissionsAdminOAuth>("UnionID", m => m.UnionID, DoNetControl.文本框)
                     .SetDefaultValue("")
                     .SetOnShow("请输入UnionID", "请输入UnionID", "")
-                    .SetInputValidator(new InputValidator(FormValidType.Normal, "0", "100", "UnionID请输入100字符以内"));
+                    .SetInputValidator(new InputValidator(FormValidType.Strlen, "0", "100", "UnionID请输入100字符以内"));
                 }
             );
 

@@ -49,17 +49,17 @@ namespace Lanravia.BLL
                 {
                     // The edit button links to Command + "Edit?id={id}", where {id} is filled from
                     // the row's ID column.
-                    flexiGrid.AddGridColumnButton(new GridColumnButton("ThirdPartyOAuth_Manager", GridColumnButtonType.url, "修改", "Edit_ID", GridServiceFun.Creat<ThirtPartyOAuthBinderConfig>(m => m.ID), "edit", Command + "Edit?id={id}", "", false, "center", 60));
+                    flexiGrid.AddGridColumnButton(new GridColumnButton("ThirdPartyOAuth_Manager", GridColumnButtonType.IsOpen, "修改", "Edit_ID", GridServiceFun.Creat<ThirtPartyOAuthBinderConfig>(m => m.ID), "edit", Command + "Edit?id={id}", "", false, "center", 60));
                 }
 
                 if (AdminHelper.CheckMenus(authority.UserModel, Command + "Add").success)
                 {
-                    flexiGrid.AddGridButton(new GridButton("ThirdPartyOAuth_Manager", GridButtonType.add, "Add", "添加", Command + "Add", "add", " "));
+                    flexiGrid.AddGridButton(new GridButton("ThirdPartyOAuth_Manager", GridButtonType.IsOpen, "Add", "添加", Command + "Add", "add", " "));
                 }
 
                 if (AdminHelper.CheckMenus(authority.UserModel, Command + "Delete").success)
                 {
-                    flexiGrid.AddGridButton(new GridButton("ThirdPartyOAuth_ApiManager", GridButtonType.delete, "Delete", "删除", Command + "Delete", "delete", " "));
+                    flexiGrid.AddGridButton(new GridButton("ThirdPartyOAuth_ApiManager", GridButtonType.IsAjax, "Delete", "删除", Command + "Delete", "delete", " "));
                 }
             }
 
@@ -77,11 +77,11 @@ namespace Lanravia.BLL
             // the supported binders and the cached OAuth configurations. Both redirect URLs must
             // be 1 to 200 characters.
             return SimpleFormValidator("基本信息", Command + "GetFormValidator_").SetGroup(groupName)
-                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("平台", m => m.BinderType, DoNetControl.select).SetDefaultValue("").SetParam(ThirtPartyOAuthFactory.GetSupportBinders()).SetOnShow("请选择绑定方法", "请选择绑定方法", "请选择绑定方法").SetInputValidator(new InputValidator(FormValidType.range, "0", int.MaxValue + "", "请选择绑定方法")))
-                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("注册平台", m => m.OAuthBindTypes, DoNetControl.checkbox).SetDefaultValue("").SetParam(ThirtPartyOAuthConfigManager.GetDictionarybyCache()).SetOnShow("请选择支持注册的第三方平台", "请选择支持注册的第三方平台", "请选择支持注册的第三方平台").SetInputValidator(new InputValidator(FormValidType.range, "0", int.MaxValue + "", "请选择支持注册的第三方平台")))
-                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("登录平台", m => m.OAuthLoginTypes, DoNetControl.checkbox).SetDefaultValue("").SetParam(ThirtPartyOAuthConfigManager.GetDictionarybyCache()).SetOnShow("请选择支持登录的第三方平台", "请选择支持登录的第三方平台", "请选择支持登录的第三方平台").SetInputValidator(new InputValidator(FormValidType.range, "0", int.MaxValue + "", "请选择支持登录的第三方平台")))
-                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("登录跳转地址", m => m.LoginRedirectUrl, DoNetControl.text).SetDefaultValue("").SetOnShow("请输入登录跳转地址", "请输入登录跳转地址", "请输入登录跳转地址").SetInputValidator(new InputValidator(FormValidType.range, "1", "200", "登录跳转地址请输入200字符以内")))
-                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("绑定跳转地址", m => m.BindRedirectUrl, DoNetControl.text).SetDefaultValue("").SetOnShow("请输入绑定跳转地址", "请输入绑定跳转地址", "请输入绑定跳转地址").SetInputValidator(new InputValidator(FormValidType.range, "1", "200", "绑定跳转地址请输入200字符以内")))
+                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("平台", m => m.BinderType, DoNetControl.DropDownList).SetDefaultValue("").SetParam(ThirtPartyOAuthFactory.GetSupportBinders()).SetOnShow("请选择绑定方法", "请选择绑定方法", "请选择绑定方法").SetInputValidator(new InputValidator(FormValidType.Strlen, "0", int.MaxValue + "", "请选择绑定方法")))
+                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("注册平台", m => m.OAuthBindTypes, DoNetControl.checkbox).SetDefaultValue("").SetParam(ThirtPartyOAuthConfigManager.GetDictionarybyCache()).SetOnShow("请选择支持注册的第三方平台", "请选择支持注册的第三方平台", "请选择支持注册的第三方平台").SetInputValidator(new InputValidator(FormValidType.Strlen, "0", int.MaxValue + "", "请选择支持注册的第三方平台")))
+                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("登录平台", m => m.OAuthLoginTypes, DoNetControl.checkbox).SetDefaultValue("").SetParam(ThirtPartyOAuthConfigManager.GetDictionarybyCache()).SetOnShow("请选择支持登录的第三方平台", "请选择支持登录的第三方平台", "请选择支持登录的第三方平台").SetInputValidator(new InputValidator(FormValidType.Strlen, "0", int.MaxValue + "", "请选择支持登录的第三方平台")))
+                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("登录跳转地址", m => m.LoginRedirectUrl, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入登录跳转地址", "请输入登录跳转地址", "请输入登录跳转地址").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "200", "登录跳转地址请输入200字符以内")))
+                .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthBinderConfig>("绑定跳转地址", m => m.BindRedirectUrl, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入绑定跳转地址", "请输入绑定跳转地址", "请输入绑定跳转地址").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "200", "绑定跳转地址请输入200字符以内")))
                 ;
         }
         /// <summary>

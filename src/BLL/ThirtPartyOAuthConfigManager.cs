@@ -97,12 +97,12 @@ namespace Lanravia.BLL
 
             // Added for every viewer, outside the permission check. The {value} placeholder is
             // filled per row with ThirdPartyType, giving that platform's authorization URL.
-            grid.AddGridColumnButton(new GridColumnButton(GridColumnButtonType.IsLink, "测试授权", "Test_ID", Creat<ThirtPartyOAuthConfig>(m =>
+            grid.AddGridColumnButton(new GridColumnButton(GridColumnButtonType.IsOpen, "测试授权", "Test_ID", Creat<ThirtPartyOAuthConfig>(m =>
             {
                 return m.ThirdPartyType;
             }), "view", ThirtPartyOAuthFactory.GetAuthorizationUrl("{value}", typeof(PermissionsAdminOAuthBinder).Name), "", false, "center", 80));
             //搜索栏目
-            grid.AddGridSearch(new GridSearch(DoNetControl.IsSelect, true, "ThirdPartyType", "第三方平台", "", 0,
+            grid.AddGridSearch(new GridSearch(DoNetControl.DropDownList, true, "ThirdPartyType", "第三方平台", "", 0,
                 ThirtPartyOAuthFactory.GetSupportAuths()));
 
 
@@ -124,7 +124,7 @@ namespace Lanravia.BLL
                 {
                     // The Strlen range "0" to int.MaxValue accepts an empty selection; Insert and
                     // Update then refuse an empty or unknown type.
-                    op.Creat<ThirtPartyOAuthConfig>("平台", m => m.ThirdPartyType, DoNetControl.IsSelect)
+                    op.Creat<ThirtPartyOAuthConfig>("平台", m => m.ThirdPartyType, DoNetControl.DropDownList)
                         .SetDefaultValue(thirdPartyType ?? "")
                         .SetParam(ThirtPartyOAuthFactory.GetSupportAuths())
                         .SetOnShow("请选择平台", "请选择平台", "请选择平台")
@@ -138,7 +138,7 @@ namespace Lanravia.BLL
             {
                 form_inputvalidator.AddFormValidatorItem(op =>
                     {
-                        op.Creat<ThirtPartyOAuthConfig>("平台名称", m => m.Name, DoNetControl.IsInput)
+                        op.Creat<ThirtPartyOAuthConfig>("平台名称", m => m.Name, DoNetControl.文本框)
                             .SetDefaultValue("")
                             .SetOnShow("请输入平台名称", "请输入平台名称", "平台名称不能留空")
                             .SetInputValidator(new InputValidator(FormValidType.Strlen, "1",

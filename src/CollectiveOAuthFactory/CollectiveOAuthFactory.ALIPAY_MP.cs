@@ -33,11 +33,11 @@ namespace Lanravia.CollectiveOAuthFactory
 
             formValidator.AddFormValidatorItem(x => {
                 // Scope is required (minimum 1 character) and defaults to "auth_user".
-                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("auth_user").SetOnShow("请输入Scope,例如:auth_user", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "Scope请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("auth_user").SetOnShow("请输入Scope,例如:auth_user", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内"));
             }).AddFormValidatorItem(x => {
                 // The public key field allows up to 500 characters, more than the 100 allowed for
                 // the other fields.
-                x.Creat<ThirtPartyOAuthConfig>("支付宝公钥", t => t.AlipayPublicKey, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入支付宝公钥", "请输入支付宝公钥", "请输入支付宝公钥").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "500", "支付宝公钥请输入500字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("支付宝公钥", t => t.AlipayPublicKey, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入支付宝公钥", "请输入支付宝公钥", "请输入支付宝公钥").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "500", "支付宝公钥请输入500字符以内"));
             });
 
             base.UpdateFormValidatorCommon(formValidator);

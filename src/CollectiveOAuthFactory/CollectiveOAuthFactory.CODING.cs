@@ -33,7 +33,7 @@ namespace Lanravia.CollectiveOAuthFactory
 
             formValidator.AddFormValidatorItem(x => {
                 // Scope is required (minimum 1 character) and defaults to "user".
-                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("user").SetOnShow("请输入Scope,例如:user", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "Scope请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("user").SetOnShow("请输入Scope,例如:user", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内"));
             });
 
             base.UpdateFormValidatorCommon(formValidator);

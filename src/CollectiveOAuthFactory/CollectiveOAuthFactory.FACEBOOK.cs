@@ -33,7 +33,7 @@ namespace Lanravia.CollectiveOAuthFactory
 
             formValidator.AddFormValidatorItem(x => {
                 // The minimum length is 0, so Scope may be left empty. It has no default value.
-                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入Scope", "请输入Scope", "").SetInputValidator(new InputValidator(FormValidType.Ignore, "0", "100", "Scope请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入Scope", "请输入Scope", "").SetInputValidator(new InputValidator(FormValidType.Strlen, "0", "100", "Scope请输入100字符以内"));
             });
 
             base.UpdateFormValidatorCommon(formValidator);

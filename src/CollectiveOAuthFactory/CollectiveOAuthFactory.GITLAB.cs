@@ -34,7 +34,7 @@ namespace Lanravia.CollectiveOAuthFactory
             formValidator.AddFormValidatorItem(x => {
                 // Scope is required. The default joins several scopes with "+", giving a
                 // 29-character value that stays well within the 100-character limit.
-                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("read_user+openid+profile+email").SetOnShow("请输入Scope,例如:read_user+openid+profile+email", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "Scope请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("read_user+openid+profile+email").SetOnShow("请输入Scope,例如:read_user+openid+profile+email", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内"));
             });
 
             base.UpdateFormValidatorCommon(formValidator);

@@ -34,7 +34,7 @@ namespace Lanravia.CollectiveOAuthFactory
             formValidator.AddFormValidatorItem(x => {
                 // Scope is required. The default is already URL-encoded, with %20 separating the
                 // three scopes, so entered values are expected in the same encoded form.
-                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("openid%20email%20profile").SetOnShow("请输入Scope,例如:openid%20email%20profile", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "Scope请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("openid%20email%20profile").SetOnShow("请输入Scope,例如:openid%20email%20profile", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内"));
             });
 
             base.UpdateFormValidatorCommon(formValidator);

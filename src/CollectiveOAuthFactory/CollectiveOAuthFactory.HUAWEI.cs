@@ -34,7 +34,7 @@ namespace Lanravia.CollectiveOAuthFactory
             formValidator.AddFormValidatorItem(x => {
                 // Scope is required. The default is a URL-encoded address of 66 characters, so
                 // longer encoded scopes quickly approach the 100-character limit.
-                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("https%3A%2F%2Fwww.huawei.com%2Fauth%2Faccount%2Fbase.profile").SetOnShow("请输入Scope,例如:https%3A%2F%2Fwww.huawei.com%2Fauth%2Faccount%2Fbase.profile", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "Scope请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("Scope", t => t.Scope, DoNetControl.文本框).SetDefaultValue("https%3A%2F%2Fwww.huawei.com%2Fauth%2Faccount%2Fbase.profile").SetOnShow("请输入Scope,例如:https%3A%2F%2Fwww.huawei.com%2Fauth%2Faccount%2Fbase.profile", "请输入Scope", "请输入Scope").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内"));
             });
 
             base.UpdateFormValidatorCommon(formValidator);

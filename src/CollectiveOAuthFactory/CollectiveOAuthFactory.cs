@@ -40,9 +40,9 @@ namespace Lanravia.CollectiveOAuthFactory
         public virtual void UpdateFormValidator(UIContextBase.FormValidator formValidator)
         {
             formValidator.AddFormValidatorItem(x => {
-                x.Creat<ThirtPartyOAuthConfig>("ClientId", t => t.ClientId, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入ClientId/ApiKey/AppID", "请输入ClientId/ApiKey/AppID", "请输入ClientId/ApiKey/AppID").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "ClientId/ApiKey/AppID请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("ClientId", t => t.ClientId, DoNetControl.文本框).SetDefaultValue("").SetOnShow("请输入ClientId/ApiKey/AppID", "请输入ClientId/ApiKey/AppID", "请输入ClientId/ApiKey/AppID").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "ClientId/ApiKey/AppID请输入100字符以内"));
             }).AddFormValidatorItem(x => {
-                x.Creat<ThirtPartyOAuthConfig>("ClientSecret", t => t.ClientSecret, DoNetControl.密码框).SetDefaultValue("").SetOnShow("请输入ClientSecret/Secret Key/App Secret", "请输入ClientSecret/Secret Key/App Secret", "请输入ClientSecret/Secret Key/App Secret").SetInputValidator(new InputValidator(FormValidType.Ignore, "1", "100", "ClientSecret/Secret Key/App Secret请输入100字符以内"));
+                x.Creat<ThirtPartyOAuthConfig>("ClientSecret", t => t.ClientSecret, DoNetControl.密码框).SetDefaultValue("").SetOnShow("请输入ClientSecret/Secret Key/App Secret", "请输入ClientSecret/Secret Key/App Secret", "请输入ClientSecret/Secret Key/App Secret").SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "ClientSecret/Secret Key/App Secret请输入100字符以内"));
             });
         }
 

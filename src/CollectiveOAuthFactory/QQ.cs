@@ -32,11 +32,11 @@ namespace Lanravia.CollectiveOAuthFactory
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.Scope), m => m.Scope)
                   .SetDefaultValue("get_user_info")
                   .SetOnShow("请输入Scope,例如:get_user_info", "请输入Scope", "请输入Scope")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "1", "100", "Scope请输入100字符以内")))
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内")))
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.UnionId), m => m.UnionId)
                   .SetDefaultValue("")
                   .SetOnShow("请输入多应用统一UnionId，用不到可空", "请输入多应用统一UnionId", "")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "0", "100", "UnionId请输入100字符以内")));
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "0", "100", "UnionId请输入100字符以内")));
 
             base.UpdateFormValidatorCommon(formValidator);
         }

@@ -34,12 +34,12 @@ namespace Lanravia.CollectiveOAuthFactory
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.Scope), m => m.Scope)
                   .SetDefaultValue("read_inbox")
                   .SetOnShow("请输入Scope,例如:read_inbox", "请输入Scope", "请输入Scope")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "1", "100", "Scope请输入100字符以内")))
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内")))
 
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>("Stack Overflow Key", m => m.StackOverflowKey)
                   .SetDefaultValue("")
                   .SetOnShow("请输入Stack Overflow Key", "请输入Stack Overflow Key", "请输入Stack Overflow Key")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "1", "500", "Stack Overflow Key请输入500字符以内")));
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "500", "Stack Overflow Key请输入500字符以内")));
 
             base.UpdateFormValidatorCommon(formValidator);
         }

@@ -34,7 +34,7 @@ namespace Lanravia.CollectiveOAuthFactory
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.Scope), m => m.Scope)
                   .SetDefaultValue("")
                   .SetOnShow("请输入Scope,可空", "请输入Scope", "")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "0", "100", "Scope请输入100字符以内")));
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "0", "100", "Scope请输入100字符以内")));
 
             base.UpdateFormValidatorCommon(formValidator);
         }

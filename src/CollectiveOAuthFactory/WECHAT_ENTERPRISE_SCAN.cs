@@ -32,7 +32,7 @@ namespace Lanravia.CollectiveOAuthFactory
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.AgentId), m => m.AgentId)
                   .SetDefaultValue("")
                   .SetOnShow("请输入AgentId", "请输入AgentId", "请输入AgentId")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "1", "100", "AgentId请输入100字符以内")));
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "AgentId请输入100字符以内")));
 
             base.UpdateFormValidatorCommon(formValidator);
         }

@@ -31,7 +31,7 @@ namespace Lanravia.CollectiveOAuthFactory
                   .AddFormValidatorItem(op => op.Creat<ThirtPartyOAuthConfig>(nameof(ThirtPartyOAuthConfig.Scope), m => m.Scope)
                   .SetDefaultValue("snsapi_userinfo")
                   .SetOnShow("请输入Scope,例如:snsapi_userinfo", "请输入Scope", "请输入Scope")
-                  .SetInputValidator(new InputValidator(FormValidType.Str, "1", "100", "Scope请输入100字符以内")));
+                  .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内")));
 
             base.UpdateFormValidatorCommon(formValidator);
         }

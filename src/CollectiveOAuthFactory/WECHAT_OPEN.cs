@@ -33,10 +33,10 @@ namespace Lanravia.CollectiveOAuthFactory
                 {
                     // Scope is required here (one to one hundred characters) and defaults to
                     // snsapi_login.
-                    op.Creat<Models.ThirtPartyOAuthConfig>("Scope", m => m.Scope, DoNetControl.SingleLineTextBox)
+                    op.Creat<Models.ThirtPartyOAuthConfig>("Scope", m => m.Scope, DoNetControl.文本框)
                     .SetDefaultValue("snsapi_login")
                     .SetOnShow("请输入Scope,例如:snsapi_login", "请输入Scope", "请输入Scope")
-                    .SetInputValidator(new InputValidator(FormValidType.Normal, "1", "100", "Scope请输入100字符以内"));
+                    .SetInputValidator(new InputValidator(FormValidType.Strlen, "1", "100", "Scope请输入100字符以内"));
                 }
             );
             base.UpdateFormValidatorCommon(formValidator);

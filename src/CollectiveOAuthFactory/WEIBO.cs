@@ -29,10 +29,10 @@ namespace Lanravia.CollectiveOAuthFactory
                 {
                     // Scope may be empty here (zero to one hundred characters), and the default is
                     // an empty string.
-                    op.Creat<Models.ThirtPartyOAuthConfig>("Scope", m => m.Scope, DoNetControl.SingleLineTextBox)
+                    op.Creat<Models.ThirtPartyOAuthConfig>("Scope", m => m.Scope, DoNetControl.文本框)
                     .SetDefaultValue("")
                     .SetOnShow("请输入Scope,可空", "请输入Scope", "")
-                    .SetInputValidator(new InputValidator(FormValidType.Normal, "0", "100", "Scope请输入100字符以内"));
+                    .SetInputValidator(new InputValidator(FormValidType.Strlen, "0", "100", "Scope请输入100字符以内"));
                 }
             );
             base.UpdateFormValidatorCommon(formValidator);

@@ -29,10 +29,10 @@ namespace Lanravia.CollectiveOAuthFactory
                 {
                     // The default scopes are joined with %20, already URL-encoded, and their
                     // length counts against the one hundred character limit.
-                    op.Creat<Models.ThirtPartyOAuthConfig>("Scope", m => m.Scope, DoNetControl.SingleLineTextBox)
+                    op.Creat<Models.ThirtPartyOAuthConfig>("Scope", m => m.Scope, DoNetControl.文本框)
                     .SetDefaultValue("user/profile%20user/openIdV2%20user/phoneAndEmail")
                     .SetOnShow("请输入Scope,可空", "请输入Scope", "")
-                    .SetInputValidator(new InputValidator(FormValidType.Normal, "0", "100", "Scope请输入100字符以内"));
+                    .SetInputValidator(new InputValidator(FormValidType.Strlen, "0", "100", "Scope请输入100字符以内"));
                 }
             );
             base.UpdateFormValidatorCommon(formValidator);

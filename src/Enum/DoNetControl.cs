@@ -1,7 +1,7 @@
 namespace Lanravia.Enum
 {
     /// <summary>
-    /// 表单/搜索栏控件类型(同一控件的几个名称互为别名)
+    /// 表单/搜索栏控件类型
     /// </summary>
     public enum DoNetControl
     {
@@ -9,18 +9,6 @@ namespace Lanravia.Enum
         /// 单行文本框
         /// </summary>
         文本框 = 0,
-        /// <summary>
-        /// 单行文本框(别名)
-        /// </summary>
-        SingleLineTextBox = 文本框,
-        /// <summary>
-        /// 单行文本框(别名)
-        /// </summary>
-        text = 文本框,
-        /// <summary>
-        /// 单行文本框(别名)
-        /// </summary>
-        IsInput = 文本框,
         /// <summary>
         /// 密码框
         /// </summary>
@@ -33,14 +21,6 @@ namespace Lanravia.Enum
         /// 下拉框(选项来自SetParam)
         /// </summary>
         DropDownList = 3,
-        /// <summary>
-        /// 下拉框(别名)
-        /// </summary>
-        IsSelect = DropDownList,
-        /// <summary>
-        /// 下拉框(别名)
-        /// </summary>
-        select = DropDownList,
         /// <summary>
         /// 复选框组,值以逗号分隔
         /// </summary>
