@@ -22,7 +22,7 @@ namespace Lanravia.DAL
         /// </summary>
         public static string TableName()
         {
-            return typeof(Lanravia.Models.ThirtPartyOAuthBinderConfig).Name.ToLower();
+            return typeof(ThirtPartyOAuthBinderConfig).Name.ToLower();
         }
 
         /// <summary>
@@ -32,30 +32,30 @@ namespace Lanravia.DAL
         public override void ModelCreating(DbModelBuilder builder)
         {
 
-            builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().ToTable(TableName());
+            builder.Entity<ThirtPartyOAuthBinderConfig>().ToTable(TableName());
             // ID is the only key; Insert, Update, the deletes and GetModelbyId all select rows by
             // it.
-            builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().HasKey(m => m.ID);
-            MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.ID), MyDataHelperAbstract.IsUnicode).IsRequired();
+            builder.Entity<ThirtPartyOAuthBinderConfig>().HasKey(m => m.ID);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.ID).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired();
             // BinderType is capped at 100 characters and the unique index below relies on that
             // bound.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.BinderType).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.BinderType).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
             // The bind and login type lists are long text with no length limit, so they can hold
             // any number of entries.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.OAuthBindTypes).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_LongText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.OAuthLoginTypes).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_LongText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.OAuthBindTypes).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasDefaultValue(ColumnType_LongText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.OAuthLoginTypes).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasDefaultValue(ColumnType_LongText);
             // Both redirect URLs are required and capped at 200 characters; a longer URL fails on
             // save rather than being cut.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.LoginRedirectUrl).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(200), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.BindRedirectUrl).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(200), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.AddTime), MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_DateTime);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.AddIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.LastTime), MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_DateTime);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().Property(m => m.LastIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.LoginRedirectUrl).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(200).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.BindRedirectUrl).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(200).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.AddTime).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasDefaultValue(ColumnType_DateTime);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.AddIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.LastTime).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasDefaultValue(ColumnType_DateTime);
+            builder.Entity<ThirtPartyOAuthBinderConfig>().Property(m => m.LastIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15).HasDefaultValue(ColumnType_LimitText);
 
             // Only one binder config may exist per BinderType, so a second insert with the same
             // type fails at the database.
-            builder.Entity<Lanravia.Models.ThirtPartyOAuthBinderConfig>().HasIndex(m => m.BinderType).IsUnique();
+            builder.Entity<ThirtPartyOAuthBinderConfig>().HasIndex(m => m.BinderType).IsUnique();
         }
 
         /// <summary>

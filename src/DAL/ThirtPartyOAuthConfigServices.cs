@@ -22,7 +22,7 @@ public class ThirtPartyOAuthConfigServices : MySystemDataServiceBase<ThirtPartyO
         /// </summary>
         public static string TableName()
         {
-            return typeof(Lanravia.Models.ThirtPartyOAuthConfig).Name.ToLower();
+            return typeof(ThirtPartyOAuthConfig).Name.ToLower();
         }
 
         /// <summary>
@@ -32,37 +32,37 @@ public class ThirtPartyOAuthConfigServices : MySystemDataServiceBase<ThirtPartyO
         public override void ModelCreating(DbModelBuilder builder)
         {
 
-            builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().ToTable(TableName());
-            builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().HasKey(m => m.ID);
-            MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.ID), MyDataHelperAbstract.IsUnicode).IsRequired();
+            builder.Entity<ThirtPartyOAuthConfig>().ToTable(TableName());
+            builder.Entity<ThirtPartyOAuthConfig>().HasKey(m => m.ID);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.ID).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired();
             // ThirdPartyType is the lookup key for a provider and, with the unique index below,
             // allows one config row per provider.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.ThirdPartyType).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.ThirdPartyType).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
             // Name is limited to 20 characters and Icon to 50.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.Name).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(20), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.Icon).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(50), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.ClientId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.Name).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(20).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.Icon).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(50).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.ClientId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
             // The client secret is stored as plain column text like the other fields and is capped
             // at 100 characters.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.ClientSecret).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.ClientSecret).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
             // AlipayPublicKey gets 500 characters, more than the other credential columns, so a
             // long key must fit in that width.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.AlipayPublicKey).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(500), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.AlipayPublicKey).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(500).HasDefaultValue(ColumnType_LimitText);
             // These provider-specific columns are still required, so providers that do not use
             // them must store a default value instead of null.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.UnionId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.StackOverflowKey).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(500), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.AgentId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.Scope).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.AddTime), MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_DateTime);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.UnionId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.StackOverflowKey).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(500).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.AgentId).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.Scope).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(100).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.AddTime).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasDefaultValue(ColumnType_DateTime);
             // IP columns are 15 characters wide, enough for a dotted IPv4 address but not an IPv6
             // one.
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.AddIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15), ColumnType_LimitText);
-            MySystemDataServiceInit.HasDefaultValue(MySystemDataServiceInit.IsUnicode(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.LastTime), MyDataHelperAbstract.IsUnicode).IsRequired(), ColumnType_DateTime);
-            MySystemDataServiceInit.HasDefaultValue(builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().Property(m => m.LastIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15), ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.AddIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15).HasDefaultValue(ColumnType_LimitText);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.LastTime).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasDefaultValue(ColumnType_DateTime);
+            builder.Entity<ThirtPartyOAuthConfig>().Property(m => m.LastIp).IsUnicode(MyDataHelperAbstract.IsUnicode).IsRequired().HasMaxLength(15).HasDefaultValue(ColumnType_LimitText);
 
             // A second config for the same ThirdPartyType is rejected by this unique index.
-            builder.Entity<Lanravia.Models.ThirtPartyOAuthConfig>().HasIndex(m => m.ThirdPartyType).IsUnique();
+            builder.Entity<ThirtPartyOAuthConfig>().HasIndex(m => m.ThirdPartyType).IsUnique();
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Data.Entity.ModelConfiguration.Configuration;
 namespace Lanravia.MySystemData
 {
     /// <summary>
-    /// 数据表结构配置的扩展方法,静态调用与扩展调用两种写法都可以使用
+    /// 数据表结构配置的扩展方法
     /// </summary>
     public static class MySystemDataServiceInit
     {
