@@ -44,7 +44,7 @@ namespace Lanravia
         {
             // The configuration is looked up by the runtime type name of the concrete binder, so
             // renaming a subclass detaches it from its stored settings.
-            var thirtPartyOAuthBinderConfig = ThirtPartyOAuthBinderConfigManager.GetModelbyCache(base.GetType().Name);
+            var thirtPartyOAuthBinderConfig = ThirtPartyOAuthBinderConfigManager.GetModelbyCache(GetType().Name);
             if (thirtPartyOAuthBinderConfig == null)
             {
                 return new ContentResult() { Content = "未找到该绑定方法的配置" };

@@ -53,7 +53,7 @@ namespace Lanravia
                 }
             }
 
-            return new ResultModel("OAuthBinder", 0, false).Set(false, 1000L, "登录失败");
+            return new ResultModel("OAuthBinder", 0, false).Set(false, 1000, "登录失败");
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Lanravia
                 }
             }
             // Code 2000 marks a binding failure, separate from the login failure code 1000.
-            return new ResultModel("OAuthBinder", 0, false).Set(false, 2000L, $"管理员绑定必须先登录管理员账号才可以再授权绑定!");
+            return new ResultModel("OAuthBinder", 0, false).Set(false, 2000, "管理员绑定必须先登录管理员账号才可以再授权绑定!");
         }
     }
 }

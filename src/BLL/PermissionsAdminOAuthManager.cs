@@ -17,21 +17,21 @@ namespace Lanravia.BLL
         {
             // The type names are read once per grid build, and the ThirdPartyType column falls
             // back to the raw type when no name is found.
-            var thirtyList = ThirtPartyOAuthConfigManager.GetDictionarybyCache();
+            var platformNames = ThirtPartyOAuthConfigManager.GetDictionarybyCache();
 
             UIContextBase.FlexiGrid grid = UIContextBase.SimpleGrid("ThirdPartyOAuth_ApiManager", "PermissionsAdminOAuthList")
                 .SetUsePager(true)
                 .AddGridColumn(new GridColumn("ID", "ID", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.ID), false, "left", 50))
                 .AddGridColumn(new GridColumn("管理员ID", "UserID", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.UserID), false, "left", 100))
-                .AddGridColumn(new GridColumn("第三方平台", "ThirdPartyType", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => thirtyList.GetStringValue(m.ThirdPartyType, m.ThirdPartyType)), false, "left", 100))
+                .AddGridColumn(new GridColumn("第三方平台", "ThirdPartyType", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => platformNames.GetStringValue(m.ThirdPartyType, m.ThirdPartyType)), false, "left", 100))
                 .AddGridColumn(new GridColumn("操作时间", "AddTime", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.AddTime.FormatTime()), false, "center", 120))
                 .AddGridColumn(new GridColumn("操作IP", "AddIp", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.AddIp), false, "center", 100));
-            AuthorizeIdentity<Models.PermissionsAdmin> Apps = AuthorizeIHelper.GetPrincipal<Models.PermissionsAdmin>();
+            AuthorizeIdentity<Models.PermissionsAdmin> identity = AuthorizeIHelper.GetPrincipal<Models.PermissionsAdmin>();
             // The delete button appears only for a signed-in admin who holds the
             // PermissionsAdminOAuthDelete menu right.
-            if (Apps != null && Apps.UserModel != null)
+            if (identity != null && identity.UserModel != null)
             {
-                if (AdminHelper.CheckMenus(Apps.UserModel, "PermissionsAdminOAuthDelete").success)
+                if (AdminHelper.CheckMenus(identity.UserModel, "PermissionsAdminOAuthDelete").success)
                 {
                     grid.AddGridButton(new GridButton("ThirdPartyOAuth_ApiManager", GridButtonType.IsAjax, "Delete", "删除", "PermissionsAdminOAuthDelete", "delete"));
                 } 
@@ -45,12 +45,12 @@ namespace Lanravia.BLL
         }
         public static UIContextBase.FlexiGrid GetBindGrid()
         {
-            var thirtyList = ThirtPartyOAuthConfigManager.GetDictionarybyCache();
+            var platformNames = ThirtPartyOAuthConfigManager.GetDictionarybyCache();
             // There is no pager because this lists one admin's links, one row per provider.
             UIContextBase.FlexiGrid grid = UIContextBase.SimpleGrid("ThirdPartyOAuth_ApiManager", "PermissionsAdminOAuthBind")
                 .SetUsePager(false)
                 .AddGridColumn(new GridColumn("ID", "ID", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.ID), false, "left", 50))
-                .AddGridColumn(new GridColumn("第三方平台", "ThirdPartyType", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => thirtyList.GetStringValue(m.ThirdPartyType, m.ThirdPartyType)), false, "left", 120))
+                .AddGridColumn(new GridColumn("第三方平台", "ThirdPartyType", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => platformNames.GetStringValue(m.ThirdPartyType, m.ThirdPartyType)), false, "left", 120))
                 .AddGridColumn(new GridColumn("状态", "OpenID", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => (string.IsNullOrWhiteSpace(m.OpenID) && string.IsNullOrWhiteSpace(m.UnionID)) ? LinkHelper.GetLink("点击绑定", ThirtPartyOAuthFactory.GetAuthorizationUrl(m.ThirdPartyType, typeof(PermissionsAdminOAuthBinder).Name)
                 , "_blank") : "已绑定"), false, "center", 100))
                 .AddGridColumn(new GridColumn("绑定时间", "AddTime", GridServiceFun.Creat<Models.PermissionsAdminOAuth>(m => m.AddTime== TimeHelper.SqlDateTimeMin ? "" : m.AddTime.FormatTime()), false, "center", 120))
@@ -62,8 +62,8 @@ namespace Lanravia.BLL
         }
         public static UIContextBase.FormValidator GetFormValidator(string groupName)
         {
-            var Apps = UIContextBase.SimpleFormValidator("基本信息", "PermissionsAdminOAuthGetFormValidator_").SetGroup(groupName);
-            Apps.AddFormValidatorItem(
+            var formValidator = UIContextBase.SimpleFormValidator("基本信息", "PermissionsAdminOAuthGetFormValidator_").SetGroup(groupName);
+            formValidator.AddFormValidatorItem(
                 op =>
                 {
                     op.Creat<Models.PermissionsAdminOAuth>("平台", m => m.ThirdPartyType, DoNetControl.DropDownList)
@@ -89,7 +89,7 @@ namespace Lanravia.BLL
                 }
             );
 
-            return Apps;
+            return formValidator;
         }
         /// <summary>
         /// 清除缓存
@@ -106,43 +106,43 @@ namespace Lanravia.BLL
         /// <returns></returns>
         public static ResultModel Insert(Models.PermissionsAdminOAuth model)
         {
-            ResultModel Apps = new ResultModel(PermissionsAdminOAuthManager.Command);
+            ResultModel result = new ResultModel(Command);
             if (model == null)
             {
-                Apps.Set(false, 1000L, "获取信息失败！");
-                return Apps;
+                result.Set(false, 1000, "获取信息失败！");
+                return result;
             }
             // The validator check replaces the result object, so the command is set again before
             // continuing.
-            Apps = GetFormValidator("1").Check(model);
-            if (!Apps.success)
+            result = GetFormValidator("1").Check(model);
+            if (!result.success)
             {
-                return Apps;
+                return result;
             }
-            Apps.Set(PermissionsAdminOAuthManager.Command);
+            result.Set(Command);
             // The lookup matches on type, user and OpenID, so a different OpenID always inserts a
             // new row and never updates the old one.
-            var thirt = GetModelbyType(model.ThirdPartyType, model.UserID, model.OpenID);
-            if (thirt!=null)
+            var existing = GetModelbyType(model.ThirdPartyType, model.UserID, model.OpenID);
+            if (existing!=null)
             {
                 // A match whose OpenID and UnionID are unchanged is rejected as a duplicate.
                 // Otherwise the null values are stored as empty strings and the row is updated.
-                if (model.OpenID != thirt.OpenID || model.UnionID != thirt.UnionID)
+                if (model.OpenID != existing.OpenID || model.UnionID != existing.UnionID)
                 {
-                    thirt.OpenID = model.OpenID ?? "";
-                    thirt.UnionID = model.UnionID ?? "";
-                    if (DAL.PermissionsAdminOAuthServices.Update(thirt))
+                    existing.OpenID = model.OpenID ?? "";
+                    existing.UnionID = model.UnionID ?? "";
+                    if (DAL.PermissionsAdminOAuthServices.Update(existing))
                     {
-                        Apps.Set(true, 1002L, "操作成功！");
+                        result.Set(true, 1002, "操作成功！");
                     }
                     else
                     {
-                        Apps.Set(false, 1003L, "操作失败！");
+                        result.Set(false, 1003, "操作失败！");
                     }
                 }
                 else
                 {
-                    Apps.Set(false, 1001L, "该授权已经添加绑定，请勿重复添加！");
+                    result.Set(false, 1001, "该授权已经添加绑定，请勿重复添加！");
                 }
             }
             else
@@ -157,14 +157,14 @@ namespace Lanravia.BLL
                 // The insert is taken as successful only when it returns an ID greater than zero.
                 if (model.ID > 0)
                 {
-                    Apps.Set(true, 1002L, "操作成功！");
+                    result.Set(true, 1002, "操作成功！");
                 }
                 else
                 {
-                    Apps.Set(false, 1003L, "操作失败！");
+                    result.Set(false, 1003, "操作失败！");
                 }
             }
-            return Apps;
+            return result;
         }
         /// <summary>
         /// 根据编号删除一个信息
@@ -173,17 +173,17 @@ namespace Lanravia.BLL
         /// <returns></returns>
         public static ResultModel DeletebyId(long id)
         {
-            ResultModel Apps = new ResultModel(PermissionsAdminOAuthManager.Command);
+            ResultModel result = new ResultModel(Command);
 
             if (DAL.PermissionsAdminOAuthServices.DeletebyId(id))
             {
-                Apps.Set(true, 3002L, "操作成功！");
+                result.Set(true, 3002, "操作成功！");
             }
             else
             {
-                Apps.Set(false, 3003L, "操作失败！");
+                result.Set(false, 3003, "操作失败！");
             }
-            return Apps;
+            return result;
         }
         /// <summary>
         /// 删除一系列信息
@@ -192,43 +192,43 @@ namespace Lanravia.BLL
         /// <returns></returns>
         public static ResultModel DeleteList(IList<long> idlist)
         {
-            ResultModel Apps = new ResultModel(PermissionsAdminOAuthManager.Command);
+            ResultModel result = new ResultModel(Command);
 
             // A null or empty list fails with code 4000 and the data layer is not called.
             if (idlist == null || idlist.Count == 0)
             {
-                Apps.Set(false, 4000L, "请选择要删除的信息！");
+                result.Set(false, 4000, "请选择要删除的信息！");
             }
             else if (DAL.PermissionsAdminOAuthServices.DeleteList(idlist))
             {
-                Apps.Set(true, 4002L, "操作成功！");
+                result.Set(true, 4002, "操作成功！");
             }
             else
             {
-                Apps.Set(false, 4003L, "操作失败！");
+                result.Set(false, 4003, "操作失败！");
             }
-            return Apps;
+            return result;
         }
         /// <summary>
         /// Same as DeleteList, but the userId is passed to the data layer as well.
         /// </summary>
         public static ResultModel DeleteList(long userId, IList<long> idlist)
         {
-            ResultModel Apps = new ResultModel(PermissionsAdminOAuthManager.Command);
+            ResultModel result = new ResultModel(Command);
 
             if (idlist == null || idlist.Count == 0)
             {
-                Apps.Set(false, 4000L, "请选择要删除的信息！");
+                result.Set(false, 4000, "请选择要删除的信息！");
             }
             else if (DAL.PermissionsAdminOAuthServices.DeleteList(userId,idlist))
             {
-                Apps.Set(true, 4002L, "操作成功！");
+                result.Set(true, 4002, "操作成功！");
             }
             else
             {
-                Apps.Set(false, 4003L, "操作失败！");
+                result.Set(false, 4003, "操作失败！");
             }
-            return Apps;
+            return result;
         }
         /// <summary>
         /// 根据编号得到一个信息
@@ -237,8 +237,7 @@ namespace Lanravia.BLL
         /// <returns></returns>
         public static Models.PermissionsAdminOAuth GetModelbyId(long ID)
         {
-            Models.PermissionsAdminOAuth model = DAL.PermissionsAdminOAuthServices.GetModelbyId(ID);
-            return model;
+            return DAL.PermissionsAdminOAuthServices.GetModelbyId(ID);
         }
 
         /// <summary>

@@ -29,17 +29,17 @@ namespace Lanravia.Controllers
         {
             // The site record comes from cache. When it fails Check404 (absent or not servable),
             // every action returns 404 before building any page.
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new ListModel(webModle, "管理员授权绑定列表");
+            var model = new ListModel(webModel, "管理员授权绑定列表");
 
             // SetLanguage must run before ToHtml so the grid's search, button, column and alert
             // text is rendered in the site's language.
-            var gs = PermissionsAdminOAuthManager.GetGrid().SetLanguage(webModle.Language, webModle.ListSearchTranslate, webModle.ListButtonTranslate, webModle.ListGridTranslate, webModle.AlertTranslate);
+            var gs = PermissionsAdminOAuthManager.GetGrid().SetLanguage(webModel.Language, webModel.ListSearchTranslate, webModel.ListButtonTranslate, webModel.ListGridTranslate, webModel.AlertTranslate);
             // ToHtml returns a pair: Key is the list of scripts the grid needs and Value is its
             // HTML markup.
             var gsKeyValue = gs.ToHtml();
@@ -61,18 +61,18 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate(""), Description("管理员绑定列表")]
         public ActionResult PermissionsAdminOAuthBind(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new ListModel(webModle, "管理员绑定列表");
+            var model = new ListModel(webModel, "管理员绑定列表");
 
             // Unlike the other list pages, SetLanguage is called here as a separate statement and
             // its return value is discarded. Only the later ToHtml on gs uses that state.
             var gs = PermissionsAdminOAuthManager.GetBindGrid();
-            gs.SetLanguage(webModle.Language, webModle.ListSearchTranslate, webModle.ListButtonTranslate, webModle.ListGridTranslate, webModle.AlertTranslate); 
+            gs.SetLanguage(webModel.Language, webModel.ListSearchTranslate, webModel.ListButtonTranslate, webModel.ListGridTranslate, webModel.AlertTranslate); 
             var gsKeyValue = gs.ToHtml();
             model.Content = new HtmlString(gsKeyValue.Value);
 
@@ -89,15 +89,15 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate("ThirtPartyOAuthBinderConfigList"), Description("授权绑定设置")]
         public ActionResult ThirtPartyOAuthBinderConfigList(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new ListModel(webModle, "授权绑定设置");
+            var model = new ListModel(webModel, "授权绑定设置");
 
-            var gs = ThirtPartyOAuthBinderConfigManager.GetGrid().SetLanguage(webModle.Language, webModle.ListSearchTranslate, webModle.ListButtonTranslate, webModle.ListGridTranslate, webModle.AlertTranslate);
+            var gs = ThirtPartyOAuthBinderConfigManager.GetGrid().SetLanguage(webModel.Language, webModel.ListSearchTranslate, webModel.ListButtonTranslate, webModel.ListGridTranslate, webModel.AlertTranslate);
             var gsKeyValue = gs.ToHtml();
             model.Content = new HtmlString(gsKeyValue.Value);
 
@@ -115,13 +115,13 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate("ThirtPartyOAuthBinderConfigEdit"), Description("授权绑定配置")]
         public ActionResult ThirtPartyOAuthBinderConfigEdit(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new AddModel(webModle, "授权绑定配置");
+            var model = new AddModel(webModel, "授权绑定配置");
 
             StringBuilder script = new StringBuilder();
             script.Append(ScriptHelper.GetInIframeScript(model.GetSysUrl("main")));
@@ -136,7 +136,7 @@ namespace Lanravia.Controllers
             {
                 var fvKeyValue = ThirtPartyOAuthBinderConfigManager.GetFormValidator("1")
                     .SetPostFormValidator("ThirdPartyOAuth_ApiManager", "ThirtPartyOAuthBinderConfigEdit")
-                    .SetLanguage(webModle.Language, webModle.AddEditTranslate).ToSetHtml(item);
+                    .SetLanguage(webModel.Language, webModel.AddEditTranslate).ToSetHtml(item);
 
                 model.FormItemList = new HtmlString(fvKeyValue.Value);
                 script.Append(ScriptHelper.GetScriptPath(SystemUIHelper.GetRequiredScriptList(true).Lanravia_AddRangeOrCover(fvKeyValue.Key)));
@@ -148,7 +148,7 @@ namespace Lanravia.Controllers
                 item = new ThirtPartyOAuthBinderConfig();
                 var fvKeyValue = ThirtPartyOAuthBinderConfigManager.GetFormValidator("1")
                     .SetPostFormValidator("ThirdPartyOAuth_ApiManager", "ThirtPartyOAuthBinderConfigEdit")
-                    .SetLanguage(webModle.Language, webModle.AddEditTranslate).ToSetHtml(item);
+                    .SetLanguage(webModel.Language, webModel.AddEditTranslate).ToSetHtml(item);
                 model.FormItemList = new HtmlString(fvKeyValue.Value);
                 script.Append(ScriptHelper.GetScriptPath(SystemUIHelper.GetRequiredScriptList(true).Lanravia_AddRangeOrCover(fvKeyValue.Key)));
                 script.Append(ScriptHelper.GetJqueryScript("Alert('未找到该信息！',3,'back',false,'error',true);") + Environment.NewLine);
@@ -170,13 +170,13 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate("ThirtPartyOAuthBinderConfigAdd"), Description("添加授权绑定")]
         public ActionResult ThirtPartyOAuthBinderConfigAdd(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new AddModel(webModle, "添加授权绑定");
+            var model = new AddModel(webModel, "添加授权绑定");
 
             StringBuilder script = new StringBuilder();
             script.Append(ScriptHelper.GetInIframeScript(model.GetSysUrl("main")));
@@ -188,7 +188,7 @@ namespace Lanravia.Controllers
 
             var fvKeyValue = ThirtPartyOAuthBinderConfigManager.GetFormValidator("1")
                 .SetPostFormValidator("ThirdPartyOAuth_ApiManager", "ThirtPartyOAuthBinderConfigAdd")
-                .SetLanguage(webModle.Language, webModle.AddEditTranslate).ToSetHtml(item);
+                .SetLanguage(webModel.Language, webModel.AddEditTranslate).ToSetHtml(item);
 
             model.FormItemList = new HtmlString(fvKeyValue.Value);
             script.Append(ScriptHelper.GetScriptPath(SystemUIHelper.GetRequiredScriptList(true).Lanravia_AddRangeOrCover(fvKeyValue.Key)));
@@ -214,15 +214,15 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate("ThirtPartyOAuthConfigList"), Description("第三方授权设置")]
         public ActionResult ThirtPartyOAuthConfigList(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new ListModel(webModle, "第三方授权设置");
+            var model = new ListModel(webModel, "第三方授权设置");
 
-            var gs = ThirtPartyOAuthConfigManager.GetGrid().SetLanguage(webModle.Language, webModle.ListSearchTranslate, webModle.ListButtonTranslate, webModle.ListGridTranslate, webModle.AlertTranslate);
+            var gs = ThirtPartyOAuthConfigManager.GetGrid().SetLanguage(webModel.Language, webModel.ListSearchTranslate, webModel.ListButtonTranslate, webModel.ListGridTranslate, webModel.AlertTranslate);
             var gsKeyValue = gs.ToHtml();
             model.Content = new HtmlString(gsKeyValue.Value);
 
@@ -240,13 +240,13 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate("ThirtPartyOAuthConfigEdit"), Description("第三方授权配置")]
         public ActionResult ThirtPartyOAuthConfigEdit(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new AddModel(webModle, "第三方授权配置");
+            var model = new AddModel(webModel, "第三方授权配置");
 
             StringBuilder script = new StringBuilder();
             script.Append(ScriptHelper.GetInIframeScript(model.GetSysUrl("main")));
@@ -270,7 +270,7 @@ namespace Lanravia.Controllers
                 // the form validator is built.
                 var fvKeyValue = ThirtPartyOAuthConfigManager.GetFormValidator(item.ThirdPartyType, "1")
                     .SetPostFormValidator("ThirdPartyOAuth_ApiManager", "ThirtPartyOAuthConfigEdit")
-                    .SetLanguage(webModle.Language, webModle.AddEditTranslate).ToSetHtml(item);
+                    .SetLanguage(webModel.Language, webModel.AddEditTranslate).ToSetHtml(item);
 
                 model.FormItemList = new HtmlString(fvKeyValue.Value);
                 script.Append(ScriptHelper.GetScriptPath(SystemUIHelper.GetRequiredScriptList(true).Lanravia_AddRangeOrCover(fvKeyValue.Key)));
@@ -284,7 +284,7 @@ namespace Lanravia.Controllers
 
                 var fvKeyValue = ThirtPartyOAuthConfigManager.GetFormValidator(item.ThirdPartyType, "1")
                     .SetPostFormValidator("ThirdPartyOAuth_ApiManager", "ThirtPartyOAuthConfigEdit")
-                    .SetLanguage(webModle.Language, webModle.AddEditTranslate).ToSetHtml(item);
+                    .SetLanguage(webModel.Language, webModel.AddEditTranslate).ToSetHtml(item);
                 model.FormItemList = new HtmlString(fvKeyValue.Value);
                 script.Append(ScriptHelper.GetScriptPath(SystemUIHelper.GetRequiredScriptList(true).Lanravia_AddRangeOrCover(fvKeyValue.Key)));
                 script.Append(ScriptHelper.GetJqueryScript("Alert('未找到该信息！',3,'back',false,'error',true);") + Environment.NewLine);
@@ -303,13 +303,13 @@ namespace Lanravia.Controllers
         [HttpGet, PageAdminValidate("ThirtPartyOAuthConfigAdd"), Description("添加第三方授权")]
         public ActionResult ThirtPartyOAuthConfigAdd(long webId)
         {
-            var webModle = WebInfoManager.GetModelbyCacheId(webId);
-            if (!WebInfoManager.Check404(webModle))
+            var webModel = WebInfoManager.GetModelbyCacheId(webId);
+            if (!WebInfoManager.Check404(webModel))
             {
                 return new HttpNotFoundResult();
             }
 
-            var model = new AddModel(webModle, "添加第三方授权");
+            var model = new AddModel(webModel, "添加第三方授权");
 
             StringBuilder script = new StringBuilder();
             script.Append(ScriptHelper.GetInIframeScript(model.GetSysUrl("main")));
@@ -324,7 +324,7 @@ namespace Lanravia.Controllers
 
             var fvKeyValue = ThirtPartyOAuthConfigManager.GetFormValidator(item.ThirdPartyType, "1")
                 .SetPostFormValidator("ThirdPartyOAuth_ApiManager", "ThirtPartyOAuthConfigAdd")
-                .SetLanguage(webModle.Language, webModle.AddEditTranslate).ToSetHtml(item);
+                .SetLanguage(webModel.Language, webModel.AddEditTranslate).ToSetHtml(item);
 
             model.FormItemList = new HtmlString(fvKeyValue.Value);
             script.Append(ScriptHelper.GetScriptPath(SystemUIHelper.GetRequiredScriptList(true).Lanravia_AddRangeOrCover(fvKeyValue.Key)));

@@ -85,8 +85,7 @@ namespace Lanravia.ThirdPartyOAuth
         [Route("CollectiveOAuth_ELEME/verification")]
         public ActionResult ElemeVerification()
         {
-            object obj = new { error = "ok" };
-            return Json(obj, JsonRequestBehavior.AllowGet);
+            return Json(new { error = "ok" }, JsonRequestBehavior.AllowGet);
         }
     }
 }
