@@ -1,31 +1,23 @@
 namespace Lanravia.PermissionsLogType
 {
-    [System.Serializable]
-    public class ThirtPartyOAuthBinderConfigLog : IPermissionsLogType
+    /// <summary>
+    /// 第三方授配日志记录类型:8,系统管理
+    /// </summary>
+    public enum ThirtPartyOAuthBinderConfigLogType
     {
         /// <summary>
-        /// Maps the enum value's name to its display label for the permissions log. Renaming the
-        /// enum member changes the stored key.
+        /// 授权绑定配置
         /// </summary>
-        public MyDictionary<string, string> RegistTo()
-        {
-            MyDictionary<string, string> d = new MyDictionary<string, string>();
-            d.Add(ThirtPartyOAuthBinderConfigLogType.ThirtPartyOAuthBinderConfig.ToString(), "授权绑定管理");
-            return d;
-        }
+        ThirtPartyOAuthBinderConfig = 8,
     }
-
-    [System.Serializable]
-    public class ThirtPartyOAuthConfigLog : IPermissionsLogType
+    /// <summary>
+    /// 第三方授配日志记录类型:8,系统管理
+    /// </summary>
+    public enum ThirtPartyOAuthConfigLogType
     {
         /// <summary>
-        /// Returns a new dictionary on each call with one entry, the enum name mapped to its label.
+        /// 第三方授权配置
         /// </summary>
-        public MyDictionary<string, string> RegistTo()
-        {
-            MyDictionary<string, string> d = new MyDictionary<string, string>();
-            d.Add(ThirtPartyOAuthConfigLogType.ThirtPartyOAuthConfig.ToString(), "第三方授权管理");
-            return d;
-        }
+        ThirtPartyOAuthConfig = 8,
     }
 }
