@@ -27,10 +27,10 @@ namespace Lanravia
             {
                 // The link is looked up by platform together with the open id and union id, so
                 // either id can locate an existing link.
-                var thirtPartyOAuth = PermissionsAdminOAuthManager.GetModelbyType(thirdpartyType, authUser.token.openId, authUser.token.unionId);
-                if (thirtPartyOAuth != null)
+                var permissionsAdminOAuth = PermissionsAdminOAuthManager.GetModelbyType(thirdpartyType, authUser.token.openId, authUser.token.unionId);
+                if (permissionsAdminOAuth != null)
                 {
-                    var permissionsAdmin = PermissionsAdminManager.GetModelbyId(thirtPartyOAuth.UserID);
+                    var permissionsAdmin = PermissionsAdminManager.GetModelbyId(permissionsAdminOAuth.UserID);
                     if (permissionsAdmin != null)
                     {
                         var result = AdminHelper.CheckLogin(permissionsAdmin, thirdpartyType);
@@ -39,11 +39,11 @@ namespace Lanravia
                             // The stored ids are refreshed when the provider returns a different
                             // open id or union id, so later lookups match the latest values; null
                             // ids are stored as empty strings.
-                            if (thirtPartyOAuth.OpenID != (authUser.token.openId ?? "") || thirtPartyOAuth.UnionID != (authUser.token.unionId ?? ""))
+                            if (permissionsAdminOAuth.OpenID != (authUser.token.openId ?? "") || permissionsAdminOAuth.UnionID != (authUser.token.unionId ?? ""))
                             {
-                                thirtPartyOAuth.OpenID = authUser.token.openId ?? "";
-                                thirtPartyOAuth.UnionID = authUser.token.unionId ?? "";
-                                DAL.PermissionsAdminOAuthServices.Update(thirtPartyOAuth);
+                                permissionsAdminOAuth.OpenID = authUser.token.openId ?? "";
+                                permissionsAdminOAuth.UnionID = authUser.token.unionId ?? "";
+                                DAL.PermissionsAdminOAuthServices.Update(permissionsAdminOAuth);
                             }
                         }
                         // The admin login check result is returned as it is, whether or not it

@@ -142,10 +142,10 @@ namespace Lanravia
                 if (config != null)
                 {
                     //全部第三方认证
-                    var thirtPartyOAuthServices = ThirtPartyOAuthConfigManager.GetThirtPartyOAuthbyCache();
-                    if (thirtPartyOAuthServices != null)
+                    var thirtPartyOAuthList = ThirtPartyOAuthConfigManager.GetThirtPartyOAuthbyCache();
+                    if (thirtPartyOAuthList != null)
                     {
-                        foreach (var model in thirtPartyOAuthServices)
+                        foreach (var model in thirtPartyOAuthList)
                         {
                             // This sets the authorization address on the objects that came from
                             // the cache, so the last binder name asked for is kept on the shared
@@ -155,7 +155,7 @@ namespace Lanravia
                     }
 
                     // This can return null when the cached platform list is null.
-                    return thirtPartyOAuthServices;
+                    return thirtPartyOAuthList;
                 }
             }
             return new List<ThirtPartyOAuth>();

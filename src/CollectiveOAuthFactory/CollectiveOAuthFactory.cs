@@ -76,7 +76,7 @@ namespace Lanravia.CollectiveOAuthFactory
         /// calling login. The redirect address is this callback's own address, the one that the
         /// authorize step gave the provider, as the token request must repeat it.
         /// </summary>
-        public virtual Come.CollectiveOAuth.Models.AuthResponse Callback(ThirtPartyOAuthConfig oAuthConfig, AuthCallback authCallback)
+        public virtual AuthResponse Callback(ThirtPartyOAuthConfig oAuthConfig, AuthCallback authCallback)
         {
             return GetRequest(oAuthConfig, Common.GetRootUrl() + HttpContext.Current.Request.Unvalidated.Path).login(new AuthCallback
             {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Security.Tests
 {
-    /// <summary>The rules that the jobs rest on: forms, one row per platform or binder, links, rights, state.</summary>
+    /// <summary>The rules that the administrator tasks rest on: forms, one row per platform or binder, links, rights, state.</summary>
     public class RulesTests
     {
         public RulesTests()

@@ -11,13 +11,13 @@ using Xunit;
 
 namespace Security.Tests
 {
-    /// <summary>The eight jobs of DESIGN.md, each the way an administrator uses it.</summary>
-    public class JobTests
+    /// <summary>What an administrator does in this part, each from its start.</summary>
+    public class AdministratorTests
     {
-        public JobTests() => TestSite.ResetData();
+        public AdministratorTests() => TestSite.ResetData();
 
         [Fact]
-        public void Job1_ProviderSettings_AddListEditDelete_WithTestSignInButton()
+        public void ProviderSettings_AddListEditDelete_WithTestSignInButton()
         {
             Assert.Contains("data-name=\"ClientSecret\"", Given.Page(c => c.ThirtPartyOAuthConfigAdd(1), "ThirdPartyType=" + Given.Github));
             var add = Given.Api(c => c.ThirtPartyOAuthConfigAdd(1), "ThirdPartyType=CollectiveOAuth_GITHUB&Name=Github&Icon=github&ClientId=cid&ClientSecret=secret&Scope=user");
@@ -43,7 +43,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job2_BinderSettings_AddListEditDelete()
+        public void BinderSettings_AddListEditDelete()
         {
             Given.Config();
             var addPage = Given.Page(c => c.ThirtPartyOAuthBinderConfigAdd(1));
@@ -66,7 +66,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job3_AdminLinksList_SearchByAdminAndTime_Delete()
+        public void AdminLinksList_SearchByAdminAndTime_Delete()
         {
             var other = Given.Admin();
             Given.Link(1, "a");
@@ -86,7 +86,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job4_MyLinks_ShowBindForUnboundAndUnbindForBound()
+        public void MyLinks_ShowBindForUnboundAndUnbindForBound()
         {
             Given.Config();
             Given.Config(Given.QQ, "QQ");
@@ -110,7 +110,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job5_SignInStart_RedirectsToConsentWithClientIdCallbackAndFreshState()
+        public void SignInStart_RedirectsToConsentWithClientIdCallbackAndFreshState()
         {
             Given.Config();
             var url = Given.Authorize();
@@ -126,7 +126,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job6_Callback_SignsTheLinkedAdminInAndRedirects()
+        public void Callback_SignsTheLinkedAdminInAndRedirects()
         {
             Given.Config();
             Given.BinderConfig(Given.Github, Given.Github);
@@ -147,7 +147,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job7_ElemeVerification_AnswersOk()
+        public void ElemeVerification_AnswersOk()
         {
             var result = (JsonResult)new OAuth2Controller().ElemeVerification();
             Assert.Equal(JsonRequestBehavior.AllowGet, result.JsonRequestBehavior);
@@ -155,7 +155,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Job8_EveryChangeIsLoggedUnderItsRegisteredLogType()
+        public void EveryChangeIsLoggedUnderItsRegisteredLogType()
         {
             Given.Api(c => c.ThirtPartyOAuthConfigAdd(1), "ThirdPartyType=CollectiveOAuth_GITHUB&Name=Github&Icon=github&ClientId=cid&ClientSecret=secret&Scope=user");
             Given.Api(c => c.ThirtPartyOAuthConfigAdd(1), "ThirdPartyType=CollectiveOAuth_GITHUB&Name=Github&Icon=github&ClientId=cid&ClientSecret=secret&Scope=user");
